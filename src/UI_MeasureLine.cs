@@ -63,6 +63,7 @@ namespace ZenviNo
             AddRow("结果终点X", tbx_resultEndRow);
             AddRow("结果终点Y", tbx_resultEndCol);
             AddRow("角度", Anglenum);
+            AddRow("", new Label());
             Controls.Add(hWindow_Final1);
             Controls.Add(panel);
             #endregion
@@ -81,7 +82,6 @@ namespace ZenviNo
         private void AddRow(string text, Control control)
         {
             control.Dock = DockStyle.Fill;
-            panel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             panel.Controls.Add(new Label { Text = text, AutoSize = true, Anchor = AnchorStyles.Left });
             panel.Controls.Add(control);
         }
