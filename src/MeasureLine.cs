@@ -141,7 +141,7 @@ namespace ZenviNo
             {
                 // The drawn line is stored relative to the reference point so it can follow the
                 // reference when it moves.
-                homMat2D = setOrig(point1.Point.X, point1.Point.Y, point1.U);
+                homMat2D = setOrig(point1.Point.X, point1.Point.Y, -point1.U);
             }
             else
             {
@@ -236,7 +236,7 @@ namespace ZenviNo
             HHomMat2D homMat2D = new HHomMat2D();
             // The axes are moved to the current reference pose so the user can see the origin in
             // use.
-            homMat2D.VectorAngleToRigid(0, 0, 0, point1.Point.X, point1.Point.Y, point1.U);
+            homMat2D.VectorAngleToRigid(0, 0, 0, point1.Point.Y, point1.Point.X, point1.U);
             xLD = xLD.AffineTransContourXld(homMat2D);
             return xLD;
         }
@@ -373,7 +373,7 @@ namespace ZenviNo
             {
                 // AngleLx measures counter-clockwise with rows growing downward, so the row offset
                 // is subtracted while the column offset is added.
-                double row = inLine.StartY + (inMetrology.Length2 - i * length2) * Math.Sin(angle);//第i对测量区域的行坐标
+                double row = inLine.StartY - (inMetrology.Length2 + i * length2) * Math.Sin(angle);//第i对测量区域的行坐标
                 double col = inLine.StartX + (inMetrology.Length2 + i * length2) * Math.Cos(angle);//第i对测量区域的列坐标
                 HXLDCont rectangle = new HXLDCont();
                 // Each caliper is turned a quarter turn from the line so it searches across the
@@ -519,13 +519,13 @@ namespace ZenviNo
                 {
                     double Row, Col, RowR, ColR;
                     disableRegion.AreaCenter(out Row, out Col);
-                    // Passing -U reverses the sign used in DrawinterROI, so the stored region
-                    // centre is relative to the reference.
+                    // Passing -U, as DrawinterROI does, inverts ExeModule's mapping, so the stored
+                    // region centre (column, row) is relative to the reference.
                     var homMat2D = MeasureLine.setOrig(point1.Point.X, point1.Point.Y, -point1.U);
-                    Col = homMat2D.AffineTransPoint2d(Row, Col, out RowR);
+                    ColR = homMat2D.AffineTransPoint2d(Col, Row, out RowR);
                     // The reference angle at drawing time is stored so the region can later be
                     // rotated by the change in angle.
-                    RegCoor = new Coordinate_INFO(RowR, Col, point1.U);
+                    RegCoor = new Coordinate_INFO(ColR, RowR, point1.U);
                     ExeModule();
                 }
             }
@@ -588,7 +588,7 @@ namespace ZenviNo
                 PhiTemp = HMisc.AngleLx(line.StartY, line.StartX, line.EndY, line.EndX) - Math.PI / 2;
                 HHomMat2D homMat2D1 = new HHomMat2D();
                 homMat2D1.VectorAngleToRigid(0, 0, 0, row1, col1, PhiTemp);
-                var col = homMat2D1.AffineTransPoint2d(0, m_MetrologyInfo.Length1, out var row);
+                var row = homMat2D1.AffineTransPoint2d(0, m_MetrologyInfo.Length1, out var col);
                 HMeasureSet.GenArrowContourXld(out m_ArrowXLD, row1, col1, row, col, m_MetrologyInfo.Length2, m_MetrologyInfo.Length2);
 
                 Line(intputImage, line, m_MetrologyInfo, out _outLineInfo, out m_row, out m_col, out m_MeasureXLD, region);
@@ -608,6 +608,7 @@ namespace ZenviNo
                 UI_MeasureLine.Instance.hWindow_Final1.DispObj(m_MeasureXLD, "blue");
                 UI_MeasureLine.Instance.hWindow_Final1.DispObj(m_ArrowXLD, "red");
                 UI_MeasureLine.Instance.hWindow_Final1.DispObj(region, "yellow");
+                UI_MeasureLine.Instance.hWindow_Final1.DispObj(xLD, "cyan");
                 // X and Y are passed in the row and column slots here, matching how the result
                 // boxes below are filled.
                 HOperatorSet.AngleLx(_outLineInfo.StartX, _outLineInfo.StartY, _outLineInfo.EndX, _outLineInfo.EndY, out HTuple phi);

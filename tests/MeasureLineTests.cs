@@ -100,13 +100,15 @@ namespace ZenviNo.Tests
         }
 
         [Fact]
-        public void StrongestFitsASlantedEdge()
+        public void StrongestFitsASlantedEdgeWithCalipersOnTheSearchLine()
         {
             HHomMat2D turn = Pose(new XYU { Point = new PointF(100, 100) }, new XYU { Point = new PointF(100, 100), U = 0.6 });
             MeasureLine tool = Open(Image(turn.AffineTransRegion(BrightRight, "nearest_neighbor")), null, 3);
             tool.m_InLine = Map(turn, Search);
             tool.ExeModule();
             AssertOn(Map(turn, Edge), tool.m_OutLine);
+            Assert.All(tool.m_MeasureXLD.contours, caliper =>
+                Assert.InRange(Distance(tool.m_InLine, caliper.Take(4).Average(p => p.Y), caliper.Take(4).Average(p => p.X)), 0, 0.5));
         }
 
         [Fact]
@@ -122,14 +124,22 @@ namespace ZenviNo.Tests
         }
 
         [Fact]
-        public void MaskDropsItsEdgePoints()
+        public void SearchLineAndMaskFollowTheReference()
         {
-            MeasureLine tool = Open(Image(BrightRight), null, 0);
-            tool.m_InLine = Search;
+            MeasureLine tool = Open(Image(BrightRight), Reference, 0);
+            Drag(20, 108, 180, 108);
+            tool.DrawinterROI();
             Drag(0, 60, 80, 140);
             tool.Drawpaint();
+            HRegion mask = new HRegion(0, 60, 80, 140);
             AssertOn(Edge, tool.m_OutLine);
-            AssertNoneInside(tool, new HRegion(0, 60, 80, 140));
+            AssertNoneInside(tool, mask);
+            HHomMat2D move = Pose(Reference, Moved);
+            tool.GetJoeName().D_outPuts["图像"] = Image(move.AffineTransRegion(BrightRight, "nearest_neighbor"));
+            tool.GetJoeName().D_outPuts["定位结果"] = new List<XYU> { Moved };
+            tool.ExeModule();
+            AssertOn(Map(move, Edge), tool.m_OutLine);
+            AssertNoneInside(tool, move.AffineTransRegion(mask, "nearest_neighbor"));
         }
 
         [Fact]
