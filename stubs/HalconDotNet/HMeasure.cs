@@ -30,9 +30,10 @@ namespace HalconDotNet
                     profile[i] += image[(int)Math.Round(row - t * sin - j * cos), (int)Math.Round(column + t * cos - j * sin)] / (2 * across + 1);
             }
             double[] gauss = Enumerable.Range(-k, 2 * k + 1).Select(x => Math.Exp(-x * x / (2 * sigma * sigma))).ToArray();
+            double weight = gauss.Sum();
             for (int i = 0; i < n; i++)
                 for (int x = -k; x <= k; x++)
-                    smooth[i] += profile[Math.Max(0, Math.Min(n - 1, i + x))] * gauss[x + k] / gauss.Sum();
+                    smooth[i] += profile[Math.Max(0, Math.Min(n - 1, i + x))] * gauss[x + k] / weight;
             for (int i = 1; i < n - 1; i++)
                 d[i] = (smooth[i + 1] - smooth[i - 1]) / 2;
             List<double> rows = new List<double>(), cols = new List<double>(), amps = new List<double>();
