@@ -265,6 +265,7 @@ namespace ZenviNo
                 if ((String)inMetrology.ParamValue[1] == "strongest")
                 {
                     MeasureLine1D(inImage, inLine, inMetrology, out outLine, out outR, out outC, out outMeasureXLD, disableRegion);
+                    metrologyModel.Dispose();
                     return;
                 }
 
@@ -419,10 +420,11 @@ namespace ZenviNo
                 outC = new HTuple(C.ToArray());
             }
 
-            // With no points left, the drawn search line is returned unchanged.
+            // With no points left, or too few to fit, the drawn search line is returned unchanged.
             if (outR.Length > 0)
             {
-                fitLineByH(outR.ToDArr().ToList(), outC.ToDArr().ToList(), out outLine);
+                if (!fitLineByH(outR.ToDArr().ToList(), outC.ToDArr().ToList(), out outLine))
+                    outLine = inLine;
             }
             else
             {

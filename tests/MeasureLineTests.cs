@@ -172,6 +172,10 @@ namespace ZenviNo.Tests
             AssertOn(Edge, line);
             tool.Line(new HImage("byte", 200, 200), longSearch, tool.m_MetrologyInfo, out line, out _, out _, out _, null);
             Assert.Same(longSearch, line);
+            // One caliper alone finds the thin patch's edge, too few to fit a line.
+            MeasureLine.MeasureLine1D(Image(new HRegion(98, 100, 102, 199)), Search, tool.m_MetrologyInfo, out line, out HTuple edgeRows, out _, out _);
+            Assert.Equal(1, edgeRows.Length);
+            Assert.Same(Search, line);
         }
     }
 }
