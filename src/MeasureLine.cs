@@ -85,7 +85,7 @@ namespace ZenviNo
                 // The owning job is looked up once and then reused.
                 if (unitCell == null)
                 {
-                    unitCell = GetJoeName();
+                    unitCell = GetJob();
                 }
                 if (Linkstring != null)
                 {

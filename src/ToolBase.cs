@@ -17,7 +17,7 @@ namespace ZenviNo
         /// <summary>
         /// 获取工具所属的作业
         /// </summary>
-        public Cthread GetJoeName()
+        public Cthread GetJob()
         {
             return Cthread.L_jobs.FirstOrDefault(job => job.L_tools.Contains(this));
         }

@@ -105,7 +105,7 @@ namespace ZenviNo
         public void ShowTool(MeasureLine tool)
         {
             m_tool = tool;
-            Cthread job = tool.GetJoeName();
+            Cthread job = tool.GetJob();
             linkControls1.SetItems(job);
             linkControls2.SetItems(job);
             Show();

@@ -135,8 +135,8 @@ namespace ZenviNo.Tests
             AssertOn(Edge, tool.m_OutLine);
             AssertNoneInside(tool, mask);
             HHomMat2D move = Pose(Reference, Moved);
-            tool.GetJoeName().D_outPuts["图像"] = Image(move.AffineTransRegion(BrightRight, "nearest_neighbor"));
-            tool.GetJoeName().D_outPuts["定位结果"] = new List<XYU> { Moved };
+            tool.GetJob().D_outPuts["图像"] = Image(move.AffineTransRegion(BrightRight, "nearest_neighbor"));
+            tool.GetJob().D_outPuts["定位结果"] = new List<XYU> { Moved };
             tool.ExeModule();
             AssertOn(Map(move, Edge), tool.m_OutLine);
             AssertNoneInside(tool, move.AffineTransRegion(mask, "nearest_neighbor"));
