@@ -39,7 +39,7 @@ namespace ZenviNo
         /// <summary>
         /// 按名称获取输出，类型不符时返回 null
         /// </summary>
-        public object GeOutPutParamByName(string name, DataType type)
+        public object GetOutPutParamByName(string name, DataType type)
         {
             D_outPuts.TryGetValue(name, out object value);
             bool isType = type == DataType.Image ? value is HImage : value is List<XYU>;

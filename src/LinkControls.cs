@@ -29,7 +29,7 @@ namespace ZenviNo
         public void SetItems(Cthread job)
         {
             cbx_link.Items.Clear();
-            cbx_link.Items.AddRange(job.D_outPuts.Keys.Where(name => job.GeOutPutParamByName(name, DataType) != null).ToArray());
+            cbx_link.Items.AddRange(job.D_outPuts.Keys.Where(name => job.GetOutPutParamByName(name, DataType) != null).ToArray());
         }
     }
 }

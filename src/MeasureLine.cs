@@ -90,13 +90,13 @@ namespace ZenviNo
                 if (Linkstring != null)
                 {
                     DataType DaType = UI_MeasureLine.Instance.linkControls1.DataType;
-                    sender = unitCell.GeOutPutParamByName(Linkstring, DaType);
+                    sender = unitCell.GetOutPutParamByName(Linkstring, DaType);
                     intputImage = (HImage)sender;
                 }
                 if (Linkstring0 != null)
                 {
                     DataType DaType0 = UI_MeasureLine.Instance.linkControls2.DataType;
-                    sender1 = unitCell.GeOutPutParamByName(Linkstring0, DaType0);
+                    sender1 = unitCell.GetOutPutParamByName(Linkstring0, DaType0);
                     L_result0 = (List<XYU>)sender1;
                     // Only the first reference result is used as the origin. An empty list keeps
                     // the previous origin.
