@@ -70,7 +70,7 @@ namespace ZenviNo
         public bool blnNewUnit = true;
         internal XYU point1 = new XYU();
         internal List<XYU> L_result0 = new List<XYU>();//仅用于回显
-        private HImage intputImage;
+        private HImage inputImage;
         [NonSerialized]
         private Cthread unitCell;
         protected HRegion disableRegion;
@@ -91,7 +91,7 @@ namespace ZenviNo
                 {
                     DataType DaType = UI_MeasureLine.Instance.linkControls1.DataType;
                     sender = unitCell.GetOutPutParamByName(Linkstring, DaType);
-                    intputImage = (HImage)sender;
+                    inputImage = (HImage)sender;
                 }
                 if (Linkstring0 != null)
                 {
@@ -107,7 +107,7 @@ namespace ZenviNo
                         point1.U= L_result0[0].U;
                     }
                 }
-                if (intputImage!= null)
+                if (inputImage!= null)
                 {
                     if (UI_MeasureLine.Instance.Visible)
                     {
@@ -115,7 +115,7 @@ namespace ZenviNo
                         // selected tab.
                         if (unitCell.jobName == Cthread.FindJobByName(UI_Job.M_instance.tbc_jobs.SelectedTab.Text).jobName)
                         {
-                            UI_MeasureLine.Instance.hWindow_Final1.HobjectToHimage(intputImage);
+                            UI_MeasureLine.Instance.hWindow_Final1.HobjectToHimage(inputImage);
                         }
                    }
                     
@@ -225,7 +225,7 @@ namespace ZenviNo
         public HXLDCont GetCoord()
         {
             int width, height;
-            intputImage.GetImageSize(out width, out height);
+            inputImage.GetImageSize(out width, out height);
             HXLDCont xLD;
             HTuple cy, row, col;
             cy = new HTuple(new double[] { 0, 0 });
@@ -593,7 +593,7 @@ namespace ZenviNo
                 var row = homMat2D1.AffineTransPoint2d(0, m_MetrologyInfo.Length1, out var col);
                 HMeasureSet.GenArrowContourXld(out m_ArrowXLD, row1, col1, row, col, m_MetrologyInfo.Length2, m_MetrologyInfo.Length2);
 
-                Line(intputImage, line, m_MetrologyInfo, out _outLineInfo, out m_row, out m_col, out m_MeasureXLD, region);
+                Line(inputImage, line, m_MetrologyInfo, out _outLineInfo, out m_row, out m_col, out m_MeasureXLD, region);
                 #region 画出结果XLD
                 if (m_MeasureCross == null)
                     m_MeasureCross = new HXLDCont();
