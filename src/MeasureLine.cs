@@ -89,14 +89,12 @@ namespace ZenviNo
                 }
                 if (Linkstring != null)
                 {
-                    DataType DaType = UI_MeasureLine.Instance.linkControls1.DataType;
-                    sender = unitCell.GetOutPutParamByName(Linkstring, DaType);
+                    sender = unitCell.GetOutPutParamByName(Linkstring, UI_MeasureLine.Instance.linkControls1.DataType);
                     inputImage = (HImage)sender;
                 }
                 if (Linkstring0 != null)
                 {
-                    DataType DaType0 = UI_MeasureLine.Instance.linkControls2.DataType;
-                    sender1 = unitCell.GetOutPutParamByName(Linkstring0, DaType0);
+                    sender1 = unitCell.GetOutPutParamByName(Linkstring0, UI_MeasureLine.Instance.linkControls2.DataType);
                     L_result0 = (List<XYU>)sender1;
                     // Only the first reference result is used as the origin. An empty list keeps
                     // the previous origin.
@@ -149,10 +147,10 @@ namespace ZenviNo
             }
             line.StartX = homMat2D.AffineTransPoint2d(line.StartX, line.StartY, out line.StartY);
             line.EndX = homMat2D.AffineTransPoint2d(line.EndX, line.EndY, out line.EndY);
-            UI_MeasureLine.Instance.nudStartX.Value = (double)line.StartX;
-            UI_MeasureLine.Instance.nud_StartY.Value = (double)line.StartY;
-            UI_MeasureLine.Instance.nud_EndX.Value = (double)line.EndX;
-            UI_MeasureLine.Instance.nud_EndY.Value = (double)line.EndY;
+            UI_MeasureLine.Instance.nudStartX.Value = line.StartX;
+            UI_MeasureLine.Instance.nud_StartY.Value = line.StartY;
+            UI_MeasureLine.Instance.nud_EndX.Value = line.EndX;
+            UI_MeasureLine.Instance.nud_EndY.Value = line.EndY;
             m_InLine = line;
             ExeModule();
             setMetrologInfo();
