@@ -361,7 +361,7 @@ namespace ZenviNo
             int num = (int)((HMisc.DistancePp(inLine.StartY, inLine.StartX, inLine.EndY, inLine.EndX) - 2 * inMetrology.Length2) / inMetrology.MeasureDis) + 1;
             // Spacing between caliper centres, so num intervals cover the usable span exactly.
             // With the numbers above, 180 / 10 = 18 px.
-            double length2 = (HMisc.DistancePp(inLine.StartY, inLine.StartX, inLine.EndY, inLine.EndX) - 2 * inMetrology.Length2) / num;
+            double spacing = (HMisc.DistancePp(inLine.StartY, inLine.StartX, inLine.EndY, inLine.EndX) - 2 * inMetrology.Length2) / num;
 
             HTuple MeasRows, MeasColumns, MeasAmps, Dists;
             outMeasureXLD = new HXLDCont();
@@ -372,8 +372,8 @@ namespace ZenviNo
             {
                 // AngleLx measures counter-clockwise with rows growing downward, so the row offset
                 // is subtracted while the column offset is added.
-                double row = inLine.StartY - (inMetrology.Length2 + i * length2) * Math.Sin(angle);//第i对测量区域的行坐标
-                double col = inLine.StartX + (inMetrology.Length2 + i * length2) * Math.Cos(angle);//第i对测量区域的列坐标
+                double row = inLine.StartY - (inMetrology.Length2 + i * spacing) * Math.Sin(angle);//第i对测量区域的行坐标
+                double col = inLine.StartX + (inMetrology.Length2 + i * spacing) * Math.Cos(angle);//第i对测量区域的列坐标
                 HXLDCont rectangle = new HXLDCont();
                 // Each caliper is turned a quarter turn from the line so it searches across the
                 // edge. Length1 is its half-length across the line and Length2 its half-width
